@@ -1,0 +1,47 @@
+using System.Collections;
+using LitJson;
+using UnityEngine;
+using UnityEngine.Networking;
+
+/// <summary>
+/// Persistent object that fetches server time into dj.
+/// </summary>
+public class DateObject : MonoBehaviour
+{
+    private static DateObject _instance;
+    public DateJson dj;
+
+    public static DateObject Instance
+    {
+        get { return _instance; }
+    }
+
+    /// <summary>
+    /// dj stays null on any request error, so callers waiting on it keep waiting.
+    /// </summary>
+    private IEnumerator GetTime()
+    {
+        WWW www = new WWW("http://valrorogames.example/Date.php");
+        yield return www;
+        if (www.isDone && string.IsNullOrEmpty(www.error))
+        {
+            print(www.text);
+            dj = JsonMapper.ToObject<DateJson>(www.text);
+            StopCoroutine("GetTime");
+        }   
+    }
+
+    /// <summary>
+    /// Kept across scene loads; _instance is never assigned in the shown code, so Instance returns
+    /// null.
+    /// </summary>
+    private void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+
+    public void InitDate()
+    {
+        StartCoroutine("GetTime");   
+    }
+}
