@@ -129,7 +129,7 @@ public class CropUpgradeCard : MonoBehaviour
                 }
                 GameManager.Instance.uiCanvas.GetComponent<UICanvas>().ShowCoinFree();
                 PlayerPrefs.SetInt("nomoneyupgrade", 1);
-                GameObject.Find("UmengManager").GetComponent<UmengManager>().CoinNotEnougthShow();
+                GameObject.Find("UmengManager").GetComponent<TiantiScript>().CoinNotEnougthShow();
             }
         }
     }

@@ -1,7 +1,6 @@
 using System.Collections;
 using LitJson;
 using UnityEngine;
-using UnityEngine.Networking;
 
 /// <summary>
 /// Persistent object that fetches server time into dj.

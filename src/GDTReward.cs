@@ -176,11 +176,11 @@ public class GDTReward : MonoBehaviour
             {
                 case "offlinescene":
                     GameManager.Instance.uiCanvas.GetComponent<UICanvas>().WatchVideoGetDoubleOffLineSuccess(null);
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().OfflineWatchVideoSuccess();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().OfflineWatchVideoSuccess();
                     break;
                 case "getfreecoinscene":
                     GameManager.Instance.uiCanvas.GetComponent<UICanvas>().WatchVideoGetFreeCoinSuccess();
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().CoinNotEnougthSuccess();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().CoinNotEnougthSuccess();
                     break;
                 case "doublecoinscene":
                     GameManager.Instance.tiaozhanCanvas.GetComponent<TiaozhanCanvas>().normalSuccessPanel.transform.Find("SuccessBg/BtnWatchVideo").gameObject.SetActive(false);
@@ -189,7 +189,7 @@ public class GDTReward : MonoBehaviour
                     // Shows 1.5 times totalCoin, computed as a float. For example, 1000 becomes
                     // 1500.
                     GameManager.Instance.tiaozhanCanvas.GetComponent<TiaozhanCanvas>().normalSuccessCoinText.text = Util.Decimal2String((decimal)(GameManager.Instance.totalCoin / 2f * 3f), true);
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().DoubleJiangliSuccess();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().DoubleJiangliSuccess();
                     break;
                 case "failscene":
                     GameManager.Instance.uiCanvas.GetComponent<UICanvas>().WatchVideoGetFreeCoinSuccess();
@@ -203,7 +203,7 @@ public class GDTReward : MonoBehaviour
                     PlayerPrefs.SetInt("profitsecond", second);
                     SoundManager.Instance.PlaySound((int)SoundManager.Sound.buff);
                     GameManager.Instance.uiCanvas.GetComponent<UICanvas>().CloseDialogPanel(GameManager.Instance.uiCanvas.GetComponent<UICanvas>().buffDoubleProfitBg.gameObject);
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().BuffDoubleProfitSuccss();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().BuffDoubleProfitSuccss();
                     break;
                 case "buffdoublecoinscene":
                     PlayerPrefs.SetInt("coinstate", 1);
@@ -213,19 +213,19 @@ public class GDTReward : MonoBehaviour
                     PlayerPrefs.SetInt("coinsecond", second1);
                     SoundManager.Instance.PlaySound((int)SoundManager.Sound.buff);
                     GameManager.Instance.uiCanvas.GetComponent<UICanvas>().CloseDialogPanel(GameManager.Instance.uiCanvas.GetComponent<UICanvas>().buffDoubleCoinBg.gameObject);
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().BuffDoubleCoinSuccss();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().BuffDoubleCoinSuccss();
                     break;
                 case "moreoutput":
                     PlayerPrefs.SetInt("moreoutputstate", 1);
                     PlayerPrefs.SetInt("moreoutputlocked", 1);
                     SoundManager.Instance.PlaySound((int)SoundManager.Sound.buff);
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().GreenSpriteSuccess();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().GreenSpriteSuccess();
                     break;
                 case "doubleoutput":
                     PlayerPrefs.SetInt("doubleoutputstate", 1);
                     PlayerPrefs.SetInt("doubleoutputlocked", 1);
                     SoundManager.Instance.PlaySound((int)SoundManager.Sound.buff);
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().YellowSpriteSuccess();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().YellowSpriteSuccess();
                     break;
                 case "offline":
                     PlayerPrefs.SetInt("offlinestate", 1);
@@ -249,25 +249,25 @@ public class GDTReward : MonoBehaviour
             switch (str)
             {
                 case "offlinescene":
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().OfflineWatchVideoSkip();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().OfflineWatchVideoSkip();
                     break;
                 case "getfreecoinscene":
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().CoinNotEnougthSkip();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().CoinNotEnougthSkip();
                     break;
                 case "doublecoinscene":
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().DoubleJiangliSkip();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().DoubleJiangliSkip();
                     break;
                 case "buffdoubleshouyiscene":
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().BuffDoubleProfitSkip();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().BuffDoubleProfitSkip();
                     break;
                 case "buffdoublecoinscene":
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().BuffDoubleCoinSkip();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().BuffDoubleCoinSkip();
                     break;
                 case "moreoutput":
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().GreenSpriteSkip();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().GreenSpriteSkip();
                     break;
                 case "doubleoutput":
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().YellowSpriteSkip();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().YellowSpriteSkip();
                     break;
                 default:
                     break;

@@ -7,7 +7,6 @@ using LitJson;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 
@@ -466,7 +465,7 @@ public class GameManager : MonoBehaviour
 						
 						uiCanvas.GetComponent<UICanvas>().offLineText.text = Util.Decimal2String((decimal) offlineTotalCoin, true);
 						uiCanvas.GetComponent<UICanvas>().ShowOffline();
-						GameObject.Find("UmengManager").GetComponent<UmengManager>().OfflineGetCoin();
+						GameObject.Find("UmengManager").GetComponent<TiantiScript>().OfflineGetCoin();
 						// Disposes only after a grant; under 15 minutes the subscription ends via
 						// First after one pass.
 						off.Dispose();

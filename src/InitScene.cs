@@ -43,7 +43,7 @@ public class InitScene : MonoBehaviour
         GDTAds.GetComponent<GDTReward>().GetJO();
         GDTAds.GetComponent<GDTReward>().ApplyPermission();
 
-        umeng.GetComponent<UmengManager>().Init();
+        umeng.GetComponent<TiantiScript>().Init();
         unityAds.GetComponent<UnityAdsScripte>().Init();
         TapDB.onStart("YOUR_TAPDB_APP_ID", "Taptap", "", false);
 

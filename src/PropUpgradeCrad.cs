@@ -183,7 +183,7 @@ public class PropUpgradeCrad : MonoBehaviour
                 // Marks that the player hit the no-money offer. The flag is only ever set to 1
                 // here.
                 PlayerPrefs.SetInt("nomoneyupgrade", 1);
-                GameObject.Find("UmengManager").GetComponent<UmengManager>().CoinNotEnougthShow();
+                GameObject.Find("UmengManager").GetComponent<TiantiScript>().CoinNotEnougthShow();
 
             }
         }
@@ -346,7 +346,7 @@ public class PropUpgradeCrad : MonoBehaviour
                     PlayerPrefs.SetInt("nomoneyupgrade", 1);
 
                     //弹出框形式看视频
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().CoinNotEnougthShow();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().CoinNotEnougthShow();
 
                 }
             }
@@ -359,11 +359,11 @@ public class PropUpgradeCrad : MonoBehaviour
             // reports nothing.
             if (buffName == "moreoutput")
             {
-                GameObject.Find("UmengManager").GetComponent<UmengManager>().GreenSpriteShow();
+                GameObject.Find("UmengManager").GetComponent<TiantiScript>().GreenSpriteShow();
             }
             else if (buffName == "doubleoutput")
             {
-                GameObject.Find("UmengManager").GetComponent<UmengManager>().YellowSpriteShow();
+                GameObject.Find("UmengManager").GetComponent<TiantiScript>().YellowSpriteShow();
             }
         }
 

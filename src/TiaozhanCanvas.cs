@@ -152,7 +152,7 @@ public class TiaozhanCanvas : MonoBehaviour
                 //记录挑战成功 打点统计
                 PlayerPrefs.SetInt("jltzTimes", PlayerPrefs.GetInt("jltzTimes", 0) + 1);
                 print("奖励挑战成功");
-                GameObject.Find("UmengManager").GetComponent<UmengManager>().ArrivedLv(PlayerPrefs.GetInt("playerLevel", 1) + 1);
+                GameObject.Find("UmengManager").GetComponent<TiantiScript>().ArrivedLv(PlayerPrefs.GetInt("playerLevel", 1) + 1);
                 jlSuccess = true;
 
                 //已购去广告 按钮显示变化
@@ -243,7 +243,7 @@ public class TiaozhanCanvas : MonoBehaviour
             {
                 //挑战成功---进阶成功---显示熟练度选择界面
                 print("进阶挑战成功");
-                GameObject.Find("UmengManager").GetComponent<UmengManager>().ArrivedLv(PlayerPrefs.GetInt("playerLevel", 1) + 1);
+                GameObject.Find("UmengManager").GetComponent<TiantiScript>().ArrivedLv(PlayerPrefs.GetInt("playerLevel", 1) + 1);
                 // Sets getnewcrop to 1 for the main scene. NormalSuccess sets it back to 0.
                 PlayerPrefs.SetInt("getnewcrop", 1);
 
@@ -273,7 +273,7 @@ public class TiaozhanCanvas : MonoBehaviour
             {
                 //挑战失败---显示失败界面
                 print("进阶挑战失败");
-                GameObject.Find("UmengManager").GetComponent<UmengManager>().TiaozhanFail();
+                GameObject.Find("UmengManager").GetComponent<TiantiScript>().TiaozhanFail();
 
                 jinjieSuccess = false;
                 failPanel.transform.Find("FailBg").localScale = Vector3.zero;
@@ -515,11 +515,11 @@ public class TiaozhanCanvas : MonoBehaviour
         mySequence.Append(t.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo)).AppendCallback(() => {
             if (PlayerPrefs.GetInt("isNormalTiaozhan", 0) == 1)
             {
-                GameObject.Find("UmengManager").GetComponent<UmengManager>().JiangliTiaozhanStop();
+                GameObject.Find("UmengManager").GetComponent<TiantiScript>().JiangliTiaozhanStop();
             }
             else if (PlayerPrefs.GetInt("isTiaozhan", 0) == 1)
             {
-                GameObject.Find("UmengManager").GetComponent<UmengManager>().TiaozhanStop();
+                GameObject.Find("UmengManager").GetComponent<TiantiScript>().TiaozhanStop();
             }
             GotoStartScene();
             return;
@@ -563,7 +563,7 @@ public class TiaozhanCanvas : MonoBehaviour
         Sequence mySequence = DOTween.Sequence();
         mySequence.Append(t.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo)).AppendCallback(
             () => {
-                GameObject.Find("UmengManager").GetComponent<UmengManager>().SingleJiangli();
+                GameObject.Find("UmengManager").GetComponent<TiantiScript>().SingleJiangli();
                 SceneManager.LoadScene((int)ESceneType.MainScene);
             });
     }

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Com.LuisPedroFonseca.ProCamera2D;
 using DG.Tweening;
 using JetBrains.Annotations;
 using UnityEngine;
@@ -109,11 +108,11 @@ public class UICanvas: MonoBehaviour
         //广告关闭
         if (parent.transform == normalTiaozhanBg)
         {
-            GameObject.Find("UmengManager").GetComponent<UmengManager>().JiangliTiaozhanClose();
+            GameObject.Find("UmengManager").GetComponent<TiantiScript>().JiangliTiaozhanClose();
         }
         else if (parent.transform == tiaozhanBg)
         {
-            GameObject.Find("UmengManager").GetComponent<UmengManager>().TiaozhanClose();
+            GameObject.Find("UmengManager").GetComponent<TiantiScript>().TiaozhanClose();
         }
 
 
@@ -790,7 +789,7 @@ public class UICanvas: MonoBehaviour
     /// </summary>
     public void GotoNormalTiaozhan()
     {
-        GameObject.Find("UmengManager").GetComponent<UmengManager>().JiangliTiaozhanClick();
+        GameObject.Find("UmengManager").GetComponent<TiantiScript>().JiangliTiaozhanClick();
         
         print("跳转去奖励挑战");
         // One entry is used before loading scene 1. The current time is saved under "offline", and
@@ -839,7 +838,7 @@ public class UICanvas: MonoBehaviour
                 if (GameManager.Instance.playerLevel == (PlayerPrefs.GetInt("cropsType", 0) + 2)*jinjieScale - 1
                     && upgradeProgress.value == upgradeProgress.maxValue)
                 {
-                    GameObject.Find("UmengManager").GetComponent<UmengManager>().TiaozhanClick();
+                    GameObject.Find("UmengManager").GetComponent<TiantiScript>().TiaozhanClick();
                     
                     print("跳转去挑战");
                     string stampTime = DateTimeUtil.GetTimeStamp();

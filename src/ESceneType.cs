@@ -1,0 +1,7 @@
+/// <summary>
+/// Build indexes of the scenes.
+/// </summary>
+public enum ESceneType
+{
+    MainScene = 1
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// 地块状态
+/// </summary>
+public enum GroundState
+{
+    Empty
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// 熟练度, five pips at most.
+/// </summary>
+public enum SensibilityType
+{
+    full = 5
+}
