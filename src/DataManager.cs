@@ -76,7 +76,18 @@ public class DataManager : MonoBehaviour {
         json["nextLevelNeedCoin"] = (double)GameManager.Instance.nextLevelNeedCoin;
         json["cropsList"] = new JsonData();
         foreach (GameObject obj in GameManager.Instance.groundList) {
-            
+            CropsParent parent = obj.transform.GetChild(0).GetComponent<CropsParent>();
+            Crops crops = parent.transform.GetChild(0).GetComponent<Crops>();
+            JsonData json1 = new JsonData();
+            json1["id"] = obj.name;
+            json1["state"] = (int) crops.state;
+            json1["cropsName"] = parent.cropsName;
+            json1["level"] = parent.level;
+            json1["growthCycle"] = (double) crops.growthCycle;
+            json1["outputValue"] = (double) crops.outputValue;
+            json1["autoHarvestTimes"] = (double) crops.autoHarvestTimes;
+            json1["upgradeNeedCoin"] = (double) Util.CropsNextLevelNeedCoin(parent.level);
+            json["cropsList"].Add(json1);
         }
         string str = json.ToJson();
         using (StreamWriter sw = new StreamWriter(Application.dataPath + "/Data/gamedata.json")) {

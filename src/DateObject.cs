@@ -31,11 +31,11 @@ public class DateObject : MonoBehaviour
     }
 
     /// <summary>
-    /// Kept across scene loads; _instance is never assigned in the shown code, so Instance returns
-    /// null.
+    /// Kept across scene loads.
     /// </summary>
     private void Awake()
     {
+        _instance = this;
         DontDestroyOnLoad(gameObject);
     }
 

@@ -35,6 +35,7 @@ public class GDTReward : MonoBehaviour
         // The Java object must exist before ApplyPermission and DoInit run, because both call into
         // it.
         jo = new AndroidJavaObject("com.valroro.valrorolib.RewardAdActivity");//unity引用java对象
+        SetUnityObjName();
 
         ApplyPermission();
         // Started by name so that StopCoroutine("DoInit") inside it can stop it.
@@ -218,12 +219,14 @@ public class GDTReward : MonoBehaviour
                 case "moreoutput":
                     PlayerPrefs.SetInt("moreoutputstate", 1);
                     PlayerPrefs.SetInt("moreoutputlocked", 1);
+                    PlayerPrefs.SetString("sprite", str);
                     SoundManager.Instance.PlaySound((int)SoundManager.Sound.buff);
                     GameObject.Find("UmengManager").GetComponent<TiantiScript>().GreenSpriteSuccess();
                     break;
                 case "doubleoutput":
                     PlayerPrefs.SetInt("doubleoutputstate", 1);
                     PlayerPrefs.SetInt("doubleoutputlocked", 1);
+                    PlayerPrefs.SetString("sprite", str);
                     SoundManager.Instance.PlaySound((int)SoundManager.Sound.buff);
                     GameObject.Find("UmengManager").GetComponent<TiantiScript>().YellowSpriteSuccess();
                     break;
@@ -241,6 +244,7 @@ public class GDTReward : MonoBehaviour
             }
             // Cleared so a later close without a reward does not grant again.
             isWatch = false;
+            PlayerPrefs.SetInt("todayWatchTimes", PlayerPrefs.GetInt("todayWatchTimes") + 1);
         }
         else
         {

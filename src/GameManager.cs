@@ -517,6 +517,7 @@ public class GameManager : MonoBehaviour
 	/// 点击屏幕会使作物快速生长
 	/// </summary>
 	public void ClickAccelerate() {
+		count++;
 		StopCoroutine("IAccelerate");
 		StartCoroutine("IAccelerate");
 	}

@@ -415,7 +415,7 @@ public class SpriteController : MonoBehaviour{
 		PlayerPrefs.SetInt(spriteName + "state",0);
 		PlayerPrefs.SetInt(spriteName + "second",0);
 		SoundManager.Instance.PlaySound (17);
-        btn.GetComponent<Button>().interactable = false;
+        btn.GetComponent<Button>().interactable = true;
         });
 	}
 	//去休息精灵

@@ -869,6 +869,7 @@ public class UICanvas: MonoBehaviour
             textPlayerLevel.transform.parent.GetComponent<RectTransform>().DOAnchorPosY(-150,0);
         }
         SetPlayerText();
+        ShowSpriteIcon();
         // Card setup is skipped while returning from a challenge scene.
         if (PlayerPrefs.GetInt("isTiaozhan", 0) == 0 && PlayerPrefs.GetInt("isNormalTiaozhan", 0) == 0)
         {
