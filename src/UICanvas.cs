@@ -875,6 +875,8 @@ public class UICanvas: MonoBehaviour
         {
             cropUpgradeCard.GetComponent<CropUpgradeCard>().Init();
             propGrowthCycle.GetComponent<PropUpgradeCrad>().InitGrowthCycle();
+            moreOutputValueSpriteCard.GetComponent<PropUpgradeCrad>().InitMoveSpeed();
+            doubleOutputValueSpriteCard.GetComponent<PropUpgradeCrad>().InitMoveSpeed();
         }
 
         if (Util.SystemLanguage() == false)
@@ -909,7 +911,7 @@ public class UICanvas: MonoBehaviour
         }
        
         //展示解锁进度
-        if (GameManager.Instance.playerLevel < (1 + unlockCropsIndex)*jinjieScale - 1)
+        if (unlockCropsIndex < GameManager.Instance.cropsPrefabs.Length && GameManager.Instance.playerLevel < (1 + unlockCropsIndex)*jinjieScale - 1)
         {
             textCrops.gameObject.SetActive(true);
             string text = "等级" + (1 + unlockCropsIndex)*jinjieScale+"n" +
