@@ -216,8 +216,8 @@ public static class Program
 
     static bool Receives(GameObject go, string message)
     {
-        return typeof(GameManager).Assembly.GetTypes().Any(t => typeof(MonoBehaviour).IsAssignableFrom(t) && go.GetComponent(t)
-            && t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null);
+        return go.GetComponents<MonoBehaviour>().Any(m =>
+            m.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null);
     }
 
     static void Send(GameObject go, string message)
