@@ -22,7 +22,8 @@ public static class Util
     {
         string[] units = { "K", "M", "B", "T" };
         int unit = -1;
-        while (shortUnit && value >= 1000 && unit < units.Length - 1)
+        // A unit's value is compared as it will be shown, so 999.999K reads 1.00M, not 1000.00K.
+        while (shortUnit && (unit < 0 ? value : decimal.Round(value, 2)) >= 1000 && unit < units.Length - 1)
         {
             value /= 1000;
             unit++;
