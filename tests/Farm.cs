@@ -35,11 +35,22 @@ public sealed class Farm : IDisposable
     public static GameManager Game => GameManager.Instance;
     public static UICanvas Ui => Game.uiCanvas.GetComponent<UICanvas>();
 
-    /// <summary>Scene 0 to the farm, with the server's time fetched and the videos loaded.</summary>
+    /// <summary>
+    /// Scene 0 to the farm (open at 2.68 s), then game time held while the time server answers
+    /// (its answer can take a second of wall time), so every test starts at 2.7 s.
+    /// </summary>
     public Farm Launch()
     {
         Host.LoadScene(0);
-        Until(() => Game && Game.dj != null && Time.time > 2.1f);
+        Wait(2.7f);
+        var clock = Stopwatch.StartNew();
+        while (Game.dj == null && Game.offlineStr == null)
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < 20, "no server time");
+            Thread.Sleep(1);
+            Host.Step(0);
+        }
+        Host.Step(0);
         return this;
     }
 
