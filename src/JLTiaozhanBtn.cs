@@ -62,7 +62,7 @@ public class JLTiaozhanBtn : MonoBehaviour
         // Each watcher fires at most once while this object lives, and its claim flag blocks a
         // repeat on the same day. tzTimes is re-read from prefs before incrementing so chances
         // granted elsewhere are kept.
-        Observable.First(Observable.EveryUpdate(), _ => dstTime.Date < System.DateTime.UtcNow.Date && PlayerPrefs.GetInt("loginGet", 0) == 0
+        Observable.First(Observable.EveryUpdate(), _ => dstTime.Date < System.DateTime.Now.Date && PlayerPrefs.GetInt("loginGet", 0) == 0
         ).Subscribe(_ =>
         {
             PlayerPrefs.SetInt("loginGet", 1);
