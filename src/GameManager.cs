@@ -508,6 +508,8 @@ public class GameManager : MonoBehaviour
 			PlayerPrefs.SetString("offline",str);
 		}
 		else {
+			// The check waits for the refetched time, not the one from before the leave.
+			dj = null;
 			StartCoroutine("GetTime");
 			OfflineCtl();
 		}
