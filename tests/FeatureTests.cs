@@ -376,15 +376,27 @@ public class RewardChallengeTests
         Assert.Equal(1, Int("watchget"));
     }
 
+    /// <summary>In a time zone whose date now differs from UTC's, as the game's own (UTC+8) does each morning.</summary>
     [Fact]
     public void NewDay_ClearsYesterdaysClaims_AndTheDailyLoginGivesAChance()
     {
-        using var farm = new Farm(strings: Ago(86400),
-            ints: "\"tzTimes\":2,\"loginGet\":1,\"watchget\":1,\"tzget\":1,\"todayWatchTimes\":3,\"firstTzSuccess\":1").Launch();
-        farm.Wait(0.1f);
-        Assert.Equal("1/3", Text("UICanvas/JLTiaozhanBtn/CountText"));
-        Assert.Equal(1, Int("loginGet"));
-        Assert.Equal(0, Int("watchget") + Int("tzget") + Int("todayWatchTimes") + Int("firstTzSuccess"));
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", DateTime.UtcNow.Hour >= 12 ? "Etc/GMT-14" : "Etc/GMT+12");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            using var farm = new Farm(strings: Ago(86400),
+                ints: "\"tzTimes\":2,\"loginGet\":1,\"watchget\":1,\"tzget\":1,\"todayWatchTimes\":3,\"firstTzSuccess\":1").Launch();
+            farm.Wait(0.1f);
+            Assert.Equal("1/3", Text("UICanvas/JLTiaozhanBtn/CountText"));
+            Assert.Equal(1, Int("loginGet"));
+            Assert.Equal(0, Int("watchget") + Int("tzget") + Int("todayWatchTimes") + Int("firstTzSuccess"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 
     [Fact]
@@ -559,6 +571,7 @@ public class AppTests
         Assert.Equal("no fill", Text("GDTBanner/Information"));
     }
 
+    /// <summary>The server time of an hour-old session start is refetched on return, so the offline check sees the leave.</summary>
     [Fact]
     public void Lifecycle_QuitAndFocusLossSaveTheLeaveTime_RegainRefetchesAndRerunsOffline_SpaceAndReview()
     {
@@ -566,7 +579,9 @@ public class AppTests
         farm.Wait(0.1f);
         farm.Do("focus off");
         Near(DateTimeUtil.GetTime(PlayerPrefs.GetString("offline")));
-        DateJson before = Game.dj;
+        DateTime start = DateTime.Now.AddHours(-1);
+        DateJson before = Game.dj = new DateJson { year = start.Year + "", month = start.Month + "", day = start.Day + "",
+            hour = start.Hour + "", min = start.Minute + "", sec = start.Second + "" };
         PlayerPrefs.SetString("offline", Stamp(1000));
         farm.Do("focus on");
         farm.Until(() => Game.dj != null && Game.dj != before);
