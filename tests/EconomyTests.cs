@@ -17,10 +17,6 @@ static class Econ
     public static Crops[] AllCrops() => Game.groundList.SelectMany(g => g.transform.GetChild(0).Cast<Transform>())
         .Select(t => t.GetComponent<Crops>()).ToArray();
 
-    /// <summary>The leave time saved under "offline" (GameManager's millisecond stamp), seconds ago.</summary>
-    public static string LeftAgo(double seconds) => "\"offline\":\"" + (DateTime.Now.AddSeconds(-seconds)
-        - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime()).Ticks / 10000 + "\"";
-
     /// <summary>Runs a player command frame by frame, n frames at most.</summary>
     public static void Frames(IEnumerator<object> run, int n)
     {
@@ -234,7 +230,7 @@ public class OfflineAndSaveTests
     [Fact]
     public void OfflineIncome_Over15Minutes_PaysByTheFormula_ShowsIt_AndDoublesByVideo()
     {
-        using var farm = new Farm(strings: Econ.LeftAgo(3661)).Launch();
+        using var farm = new Farm(strings: Ago(3661)).Launch();
         float coins = 732 * 1.06f * 80 * 0.5f;
         Assert.True(Shown("UICanvas/DialogPanel/OfflineBg"));
         Assert.Equal("31.04K", Text("UICanvas/DialogPanel/OfflineBg/CoinText"));
@@ -330,7 +326,7 @@ public class EconomyRuleTests
     [Fact]
     public void OfflineIncome_CountsCropOutputAndOfflineProficiency_CappedAt5000Cycles()
     {
-        using var farm = new Farm(ints: "\"cropLevel\":2,\"offlinesensibility\":3", strings: Econ.LeftAgo(36000)).Launch();
+        using var farm = new Farm(ints: "\"cropLevel\":2,\"offlinesensibility\":3", strings: Ago(36000)).Launch();
         Assert.Equal(5000 * 2 * 1.22f * 40, Game.totalCoin, 0);
         Assert.Equal("488.00K", Text("UICanvas/DialogPanel/OfflineBg/CoinText"));
     }
@@ -338,7 +334,7 @@ public class EconomyRuleTests
     [Fact]
     public void OfflineIncome_Under15Minutes_PaysNothingAndShowsNoDialog()
     {
-        using var farm = new Farm(strings: Econ.LeftAgo(14 * 60)).Launch();
+        using var farm = new Farm(strings: Ago(14 * 60)).Launch();
         farm.Wait(0.5f);
         Assert.False(Shown("UICanvas/DialogPanel"));
         Assert.Equal(0, Game.totalCoin);

@@ -81,6 +81,10 @@ public sealed class Farm : IDisposable
     public static bool Shown(string path) => Find(path).activeInHierarchy;
     public static int Int(string key) => PlayerPrefs.GetInt(key);
 
+    /// <summary>The leave time "offline" as the game saves it (GameManager's millisecond stamp), s seconds ago.</summary>
+    public static string Ago(double s) => "\"offline\":\"" + Stamp(s) + "\"";
+    public static string Stamp(double s) => ((DateTime.Now.AddSeconds(-s) - new DateTime(1970, 1, 1).ToLocalTime()).Ticks / 10000).ToString();
+
     public void Dispose()
     {
         Console.SetOut(console);

@@ -12,9 +12,6 @@ static class FeatureKit
     public const string Gate = "\"playerLevel\":99";
     public const string FullBar = "\"currCoin\":1000000";
 
-    /// <summary>The leave time "offline" as the game saves it, s seconds ago.</summary>
-    public static string Ago(double s) => "\"offline\":\"" + Stamp(s) + "\"";
-    public static string Stamp(double s) => ((DateTime.Now.AddSeconds(-s) - new DateTime(1970, 1, 1).ToLocalTime()).Ticks / 10000).ToString();
 
     public static void Ad(string scene)
     {
