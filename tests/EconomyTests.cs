@@ -45,6 +45,15 @@ public class FarmJobTests
     }
 
     [Fact]
+    public void FarmOpens_OnTheLastCrop_WithNoNextCropShown_AndTakesTaps()
+    {
+        using var farm = new Farm(ints: "\"cropsType\":2,\"playerLevel\":150").Launch();
+        Assert.False(Shown("UICanvas/BottomPanel/NextCrop"));
+        farm.Do("tap 220 1000");
+        Assert.Equal(1, Game.count);
+    }
+
+    [Fact]
     public void FarmOpens_WithEveryCropUnlocked_SaysSoAndPlantsNothing()
     {
         using var farm = new Farm(ints: "\"cropsType\":3").Launch();
