@@ -79,7 +79,10 @@ public class Crops : MonoBehaviour
         }
         else
         {
-            GameManager.Instance.uiCanvas.GetComponent<UICanvas>().UpgradeProgressChange();
+            UICanvas uiCanvas = GameManager.Instance.uiCanvas.GetComponent<UICanvas>();
+            // 先移动进度条（会被限制在最大值），进阶关卡读取的是进度条
+            uiCanvas.upgradeProgress.value = GameManager.Instance.currLevelCoin;
+            uiCanvas.UpgradeProgressChange();
         }
         SoundManager.Instance.PlaySound(23);
     }

@@ -10,7 +10,8 @@ using static FeatureKit;
 static class FeatureKit
 {
     public const string Gate = "\"playerLevel\":99";
-    public const string FullBar = "\"currCoin\":1000000";
+    /// <summary>Level 99's bar a few coins short of full (97538.72): the first harvest fills it.</summary>
+    public const string BarOneHarvestShort = "\"currCoin\":97530";
 
 
     public static void Ad(string scene)
@@ -290,7 +291,7 @@ public class PromotionChallengeTests
     public void Gate_OpensTheChallenge_321Then30s_AFilledBarWinsEarly_ChosenProficiencyNextCropLevelUp_UpgradesReset()
     {
         using var farm = new Farm(ints: Gate + ",\"cropLevel\":5000000,\"speedLevel\":4,\"moreoutputLevel\":3",
-            floats: FullBar + ",\"growthCycle\":2.5").Launch();
+            floats: BarOneHarvestShort + ",\"growthCycle\":2.5").Launch();
         farm.Wait(5.5f);
         Assert.Equal("Lv100\nChallenge", Text("UICanvas/BtnTiaozhan/Text"));
         Assert.Equal("Lv100 Challenge", Text("UICanvas/DialogPanel/TiaozhanBg/TextLv"));
@@ -320,7 +321,7 @@ public class PromotionChallengeTests
     [Fact]
     public void Failure_After30s_ShowsTheFailPanel_ThenTheGateGivesTheCoinAwardInstead()
     {
-        using var farm = new Farm(ints: Gate, floats: FullBar).Launch();
+        using var farm = new Farm(ints: Gate, floats: BarOneHarvestShort).Launch();
         EnterPromotion(farm);
         var clock = Stopwatch.StartNew();
         farm.Until(() => Shown(Tz + "FailPanel"), 40);
@@ -340,7 +341,7 @@ public class PromotionChallengeTests
     [Fact]
     public void StopButton_LeavesThePromotion_BackToTheFarmWithoutLevelUp()
     {
-        using var farm = new Farm(ints: Gate, floats: FullBar).Launch();
+        using var farm = new Farm(ints: Gate, floats: BarOneHarvestShort).Launch();
         EnterPromotion(farm);
         farm.Do("click " + Tz + "TopPanel/BtnStop");
         farm.Wait(0.5f);
