@@ -31,7 +31,7 @@ public class AsyncLoadScene : MonoBehaviour
             // Moves one percent per frame so the bar climbs smoothly instead of jumping.
             ++_nowprocess;
             progressSilder.value = _nowprocess;
-            progressText.text = (_nowprocess / progressSilder.maxValue * 100) + "%";
+            progressText.text = (_nowprocess / progressSilder.maxValue * 100).ToString("F0") + "%";
         }
         if (_nowprocess == 100 && canGoto == true)
         {

@@ -14,7 +14,11 @@ public class LaunchTests
         Assert.Equal("English", I2.Loc.LocalizationManager.CurrentLanguage);
         Assert.Contains("[analytics] init", farm.Log);
         Assert.Contains("[tapdb] onStart", farm.Log);
-        farm.Until(() => Text("Canvas/ProgressText") == "99%");
+        farm.Until(() =>
+        {
+            Assert.Matches("^[0-9]+%$", Text("Canvas/ProgressText"));
+            return Text("Canvas/ProgressText") == "99%";
+        });
         Assert.Equal(255, ((Color32)Find("Canvas/Icon").GetComponent<Image>().color).a);
         farm.Until(() => Game);
         Assert.True(Find("SoundManager/BgMusic").GetComponent<AudioSource>().isPlaying);
