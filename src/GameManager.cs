@@ -241,6 +241,7 @@ public class GameManager : MonoBehaviour
 					PlayerPrefs.SetInt("first", 1);
 					comingSoonText.gameObject.SetActive(true);
 					var content = Util.SystemLanguage() ? "点击屏幕种植农作物" : "Click the screen to plant crops";
+					comingSoonText.text = content;
 					finger.SetActive(true);
 					Color32 c = comingSoonText.color;
 					c.a = 255;

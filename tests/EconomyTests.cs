@@ -41,6 +41,7 @@ public class FarmJobTests
         Assert.False(Shown("GameCanvas/Finger"));
         farm.Wait(8.1f - Time.time);
         Assert.True(Shown("GameCanvas/Finger") && Shown("UICanvas/ComingSoonText"));
+        Assert.Equal("Click the screen to plant crops", Text("UICanvas/ComingSoonText"));
         Assert.Equal(1, Int("first"));
     }
 
