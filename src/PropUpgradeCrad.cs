@@ -379,6 +379,8 @@ public class PropUpgradeCrad : MonoBehaviour
         Observable.First(Observable.EveryUpdate(), _ => PlayerPrefs.GetString("sprite", "") == buffName).Subscribe(_ =>
         {
             SuccessUnlockSprite();
+            // 看视频解锁后精灵立即开始工作计时
+            (buffName == "moreoutput" ? GameManager.Instance.moreOutputSprite : GameManager.Instance.doubleOutputSprite).GetComponent<SpriteController>().WatchVideoSuccessFor();
         }).AddTo(this);
         // Any buffName other than "moreoutput" gets the yellow helper text.
         if (buffName == "moreoutput")
@@ -415,8 +417,8 @@ public class PropUpgradeCrad : MonoBehaviour
             GameManager.Instance.uiCanvas.GetComponent<UICanvas>().unlockSpriteBg.Find("Image").GetComponent<Image>().sprite = spriteIcon.GetComponent<Image>().sprite;
         
         }
-        // AddListener keeps any listeners already on the shared button, so each call adds another
-        // handler.
+        // The button is shared by both cards: only this card's handler stays on it.
+        GameManager.Instance.uiCanvas.GetComponent<UICanvas>().unlockSpriteBg.Find("BtnWatchVideo").GetComponent<Button>().onClick.RemoveAllListeners();
         GameManager.Instance.uiCanvas.GetComponent<UICanvas>().unlockSpriteBg.Find("BtnWatchVideo").GetComponent<Button>().onClick.AddListener(() =>
         {
             SoundManager.Instance.PlaySound((int)Sound.normalUpgrade);

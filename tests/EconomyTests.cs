@@ -201,6 +201,9 @@ public class UpgradeCardTests
         const string card = "UICanvas/BottomPanel/MoreOutputCard";
         using var farm = new Farm(floats: "\"totalCoin\":100").Launch();
         Assert.True(Shown(card + "/WatchVideo"));
+        farm.Do("click UICanvas/BottomPanel/DoubleOutputCard");
+        farm.Do("click UICanvas/DialogPanel/UnlockSpriteBg/BtnClose");
+        farm.Wait(0.5f);
         farm.Do("click " + card);
         Assert.True(Shown("UICanvas/DialogPanel/UnlockSpriteBg"));
         Assert.Equal("Green elve", Text("UICanvas/DialogPanel/UnlockSpriteBg/TextLv"));
@@ -208,7 +211,8 @@ public class UpgradeCardTests
         farm.Wait(1f);
         Assert.False(Shown(card + "/WatchVideo"));
         Assert.True(Shown(card + "/ValueText"));
-        Assert.Equal(1, Int("moreoutputlocked"));
+        Assert.Equal((1, 0, 1), (Int("moreoutputlocked"), Int("doubleoutputlocked"), Int("todayWatchTimes")));
+        Assert.StartsWith("00:00:0", Text("UICanvas/HelperMoreOutput/CountDown/Text"));
         farm.Do("click " + card);
         farm.Wait(0.2f);
         Assert.Equal((84f, 2), (Game.totalCoin, Int("moreoutputLevel")));

@@ -12,6 +12,7 @@ namespace UnityEngine.Events
     {
         internal List<Delegate> calls = new();
 
+        public void RemoveAllListeners() => calls.Clear();
 
         // Instantiate's copy: listeners bound to a copied object are bound to its copy.
         internal UnityEventBase CloneWith(Func<object, object> remap)
