@@ -501,7 +501,7 @@ public class GameManager : MonoBehaviour
 
 	/// <summary>
 	/// Losing focus stores the leave time; regaining it refetches server time and reruns the
-	/// offline check.
+	/// offline check in the modes Start runs it in.
 	/// </summary>
 	private void OnApplicationFocus(bool focus) {
 		if (!focus) {
@@ -512,7 +512,9 @@ public class GameManager : MonoBehaviour
 			// The check waits for the refetched time, not the one from before the leave.
 			dj = null;
 			StartCoroutine("GetTime");
-			OfflineCtl();
+			if (PlayerPrefs.GetInt("isTiaozhan", 0) == 0 && PlayerPrefs.GetInt("isNormalTiaozhan", 0) == 0 && PlayerPrefs.GetInt("cropsType", 0) != cropsPrefabs.Length) {
+				OfflineCtl();
+			}
 		}
 	}
 	

@@ -598,6 +598,30 @@ public class AppTests
         Near(DateTimeUtil.GetTime(PlayerPrefs.GetString("offline")));
     }
 
+    /// <summary>Offline income is the farm's own: a return an hour later to a farm with every crop unlocked, or to a challenge, pays none.</summary>
+    [Fact]
+    public void FocusRegained_WithEveryCropUnlockedOrInAChallenge_PaysNoOfflineIncome()
+    {
+        using (var farm = new Farm(ints: "\"cropsType\":3", strings: Ago(3600)).Launch())
+        {
+            farm.Do("focus on");
+            farm.Until(() => Game.dj != null);
+            farm.Wait(0.5f);
+        }
+        using var challenge = new Farm().Launch();
+        challenge.Do("click UICanvas/JLTiaozhanBtn");
+        challenge.Wait(0.5f);
+        challenge.Do("click UICanvas/DialogPanel/NormalTiaozhanBg/BtnGo");
+        challenge.Wait(0.5f);
+        challenge.Do("focus off");
+        PlayerPrefs.SetString("offline", Stamp(3600));
+        challenge.Do("focus on");
+        challenge.Until(() => Game.dj != null);
+        challenge.Wait(0.5f);
+        Assert.Equal(0, Game.totalCoin);
+        Assert.False(Logged("offline/GetCoin"));
+    }
+
     [Fact]
     public void TimeText_IsHoursMinutesSeconds_ZeroAtZero_HoursPast24NotWrapped()
     {
