@@ -197,6 +197,8 @@ public class PropUpgradeCrad : MonoBehaviour
     {
         level = PlayerPrefs.GetInt(buffName + "Level", 1);
         upgradePrice = Util.PropUpgradeNeedCoin(level);
+        // 0.4 a level, so level 11 reaches MaxMoveSpeed exactly.
+        moveSpeed = Mathf.Clamp(0.4f * level, 0.4f, MaxMoveSpeed);
         transform.Find("LvText").GetComponent<Text>().text = "等级" + PlayerPrefs.GetInt(buffName + "Level", 1);
         if (!Util.SystemLanguage())
         {
@@ -324,6 +326,7 @@ public class PropUpgradeCrad : MonoBehaviour
                     }
                     transform.Find("Price/Text").GetComponent<Text>().text = Util.Decimal2String((decimal)upgradePrice, true);
 
+                    moveSpeed = Mathf.Clamp(0.4f * level, 0.4f, MaxMoveSpeed);
                     transform.Find("ValueText").GetComponent<Text>().text = moveSpeed.ToString("F2");
                 });
             }

@@ -216,7 +216,22 @@ public class UpgradeCardTests
         farm.Do("click " + card);
         farm.Wait(0.2f);
         Assert.Equal((84f, 2), (Game.totalCoin, Int("moreoutputLevel")));
-        Assert.Equal(("Lv2", "21"), (Text(card + "/LvText"), Text(card + "/Price/Text")));
+        Assert.Equal(("Lv2", "21", "0.80"), (Text(card + "/LvText"), Text(card + "/Price/Text"), Text(card + "/ValueText")));
+    }
+
+    [Fact]
+    public void HelperCard_Level11IsFull_AndBuysNoMore()
+    {
+        const string card = "UICanvas/BottomPanel/MoreOutputCard";
+        using var farm = new Farm(ints: "\"moreoutputlocked\":1,\"moreoutputLevel\":10", floats: "\"totalCoin\":1000").Launch();
+        Assert.Equal("4.00", Text(card + "/ValueText"));
+        farm.Do("click " + card);
+        farm.Wait(0.2f);
+        Assert.Equal(("Lv11", "4.40", "Full"), (Text(card + "/LvText"), Text(card + "/ValueText"), Text(card + "/Price/Text")));
+        float coins = Game.totalCoin;
+        farm.Do("click " + card);
+        farm.Wait(0.2f);
+        Assert.Equal((coins, 11), (Game.totalCoin, Int("moreoutputLevel")));
     }
 
     [Fact]
