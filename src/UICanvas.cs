@@ -923,9 +923,10 @@ public class UICanvas: MonoBehaviour
 
             if (Util.SystemLanguage() == false)
             {
-                text = "Lv" + (1 + unlockCropsIndex)*jinjieScale+"n" +
+                // '*' marks the English break because an English crop name may contain 'n'.
+                text = "Lv" + (1 + unlockCropsIndex)*jinjieScale+"*" +
                        GameManager.Instance.cropsPrefabs[unlockCropsIndex].GetComponent<CropsParent>().enName;
-                text = text.Replace('n', '\n');
+                text = text.Replace('*', '\n');
                 textCrops.text = text;
             }
 

@@ -464,6 +464,17 @@ public class PanelTests
     }
 
     [Fact]
+    public void NextCropHint_InEnglish_BreaksOnlyAfterTheLevel_ThoughTheNameHoldsAnN()
+    {
+        using var farm = new Farm();
+        Host.LoadScene(0);
+        farm.Until(() => Game);
+        Game.cropsPrefabs[1].GetComponent<CropsParent>().enName = "Green bean";
+        farm.Wait(0.1f);
+        Assert.Equal("Lv100\nGreen bean", Text("UICanvas/TopPanel/TextCrops"));
+    }
+
+    [Fact]
     public void HelperInfo_ShowsEachProficiencyPercentAndPips_OnlyUnlockedHelpersButtons()
     {
         using var farm = new Farm(ints: "\"offlinesensibility\":2,\"moreoutputlocked\":1,\"doubleoutputsensibility\":4").Launch();
