@@ -12,7 +12,7 @@ public class GDTReward : MonoBehaviour
 
     public string appId;
     public string posId;
-    private GDTReward _instance;
+    private static GDTReward _instance;
     private bool isWatch;
     private bool isInit;
     public GDTReward Instance { get => _instance; }
