@@ -98,6 +98,7 @@ public class SpriteController : MonoBehaviour{
 						workbg.Find ("TimePick/Text2").GetComponent<Text> ().text = "Have rested";
 					}
 					BtnState (3);
+				PlayerPrefs.SetInt(spriteName + "state",0);
 				// The counter is stored as 600 so the rest timer starts already at the
 				// full-recovery threshold.
 				PlayerPrefs.SetInt(spriteName + "second",600);

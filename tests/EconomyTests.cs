@@ -325,12 +325,12 @@ public class EconomyRuleTests
 
     [Theory]
     [InlineData("", 24f)]
-    [InlineData("\"coinstate\":1", 48f)]
+    [InlineData("\"coinstate\":1,\"coinsecond\":600", 48f)]
     [InlineData("\"moreoutputstate\":1,\"moreoutputlocked\":1,\"moreoutputsensibility\":2", 24 * 1.14f)]
-    [InlineData("\"profitstate\":1", 48f)]
+    [InlineData("\"profitstate\":1,\"profitsecond\":600", 48f)]
     public void Harvest_PaysOutput_DoubledByTheCoinBuff_RaisedByTheWorkingHelper_DoubledByTheProfitBuff(string prefs, float firstRound)
     {
-        using var farm = new Farm(ints: prefs).Launch();
+        using var farm = new Farm(ints: prefs, strings: Ago(3)).Launch();
         farm.Until(() => Game.totalCoin > 0);
         Assert.Equal(firstRound, Game.totalCoin, 3);
     }
