@@ -59,10 +59,10 @@ public class TiaozhanCanvas : MonoBehaviour
 
     public void SetText()
     {
-        // The percentage is computed before the value is refreshed from
-        // GameManager.Instance.currLevelCoin.
-        textProgress.text = (upgradeProgress.value / upgradeProgress.maxValue * 100).ToString("F2") + "%";
+        // The value is refreshed from GameManager.Instance.currLevelCoin before the percentage is
+        // computed.
         upgradeProgress.value = GameManager.Instance.currLevelCoin;
+        textProgress.text = (upgradeProgress.value / upgradeProgress.maxValue * 100).ToString("F2") + "%";
     }
 
     void SetTopPanel()
