@@ -38,6 +38,7 @@ public class AsyncLoadScene : MonoBehaviour
             progressSilder.value = _nowprocess;
             SoundManager.Instance.PlayMusic(Random.Range(1, 5), true);
             async.allowSceneActivation = true;
+            canGoto = false;
         }
     }
 
