@@ -428,7 +428,7 @@ public class UICanvas: MonoBehaviour
         // last value.
         if (PlayerPrefs.GetInt("coinsecond", 0) > 0)
         {
-            Observable.FromCoroutine (CountDownCoin).Subscribe ().AddTo (this);
+            StartCoroutine("CountDownCoin");
 
         }
     }
@@ -553,7 +553,7 @@ public class UICanvas: MonoBehaviour
 
         if (PlayerPrefs.GetInt("profitsecond", 0) > 0)
         {
-            Observable.FromCoroutine (CountDownProfit).Subscribe ().AddTo (this);
+            StartCoroutine("CountDownProfit");
 
         }
     }
