@@ -20,7 +20,7 @@ public class DateObject : MonoBehaviour
     /// </summary>
     private IEnumerator GetTime()
     {
-        WWW www = new WWW("http://valrorogames.example/Date.php");
+        using WWW www = new WWW("http://valrorogames.example/Date.php");
         yield return www;
         if (www.isDone && string.IsNullOrEmpty(www.error))
         {

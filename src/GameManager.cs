@@ -421,7 +421,7 @@ public class GameManager : MonoBehaviour
 	/// <returns></returns>
 	private IEnumerator GetTime()
 	{
-		WWW www = new WWW("http://valrorogames.example/Date.php");
+		using WWW www = new WWW("http://valrorogames.example/Date.php");
 		yield return www;
 		if (www.isDone && string.IsNullOrEmpty(www.error))
 		{

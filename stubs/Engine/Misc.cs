@@ -118,8 +118,9 @@ namespace UnityEngine
     }
 
     // A real HTTP GET in the background. The client follows HttpClient.DefaultProxy at each request.
-    // While Host.NetworkReachable is false it fails at once, as with no network.
-    public class WWW
+    // While Host.NetworkReachable is false it fails at once, as with no network. Dispose has nothing
+    // to release here.
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new(new SocketsHttpHandler { Proxy = new DefaultProxyRelay(), UseProxy = true });
         volatile bool done;
@@ -148,6 +149,8 @@ namespace UnityEngine
             catch (Exception e) { error = e.Message; }
             done = true;
         }
+
+        public void Dispose() { }
 
         sealed class DefaultProxyRelay : IWebProxy
         {
