@@ -50,6 +50,10 @@ public class PropUpgradeCrad : MonoBehaviour
     bool isIn;
     bool isDown;
     /// <summary>
+    /// The unlock panel's wait for "sprite", replaced on each opening.
+    /// </summary>
+    System.IDisposable unlockWait;
+    /// <summary>
     /// Sets up the growth-time card and its per-frame button state. Call it once, because each call
     /// adds three more subscriptions tied to this object.
     /// </summary>
@@ -377,9 +381,10 @@ public class PropUpgradeCrad : MonoBehaviour
     /// </summary>
     public void ShowUnlockPanel()
     {
-        // The subscription is added per call and completes only on a match. Opening the panel
-        // again without unlocking leaves earlier ones waiting too.
-        Observable.First(Observable.EveryUpdate(), _ => PlayerPrefs.GetString("sprite", "") == buffName).Subscribe(_ =>
+        // The subscription completes only on a match. Opening the panel again without unlocking
+        // replaces the earlier one, so one match unlocks once.
+        unlockWait?.Dispose();
+        unlockWait = Observable.First(Observable.EveryUpdate(), _ => PlayerPrefs.GetString("sprite", "") == buffName).Subscribe(_ =>
         {
             SuccessUnlockSprite();
             // 看视频解锁后精灵立即开始工作计时
