@@ -31,7 +31,10 @@ public class PropUpgradeCrad : MonoBehaviour
     /// this value exactly.
     /// </summary>
     float MaxMoveSpeed = 4.4f;
-    float moveSpeed = 0.4f;
+    /// <summary>
+    /// 0.4 a level, so level 11 reaches MaxMoveSpeed exactly.
+    /// </summary>
+    float moveSpeed => Mathf.Clamp(0.4f * level, 0.4f, MaxMoveSpeed);
     /// <summary>
     /// Current growth time, read from PlayerPrefs "growthCycle", falling back to the first crop's
     /// own growthCycle.
@@ -201,8 +204,6 @@ public class PropUpgradeCrad : MonoBehaviour
     {
         level = PlayerPrefs.GetInt(buffName + "Level", 1);
         upgradePrice = Util.PropUpgradeNeedCoin(level);
-        // 0.4 a level, so level 11 reaches MaxMoveSpeed exactly.
-        moveSpeed = Mathf.Clamp(0.4f * level, 0.4f, MaxMoveSpeed);
         transform.Find("LvText").GetComponent<Text>().text = "等级" + PlayerPrefs.GetInt(buffName + "Level", 1);
         if (!Util.SystemLanguage())
         {
@@ -330,7 +331,6 @@ public class PropUpgradeCrad : MonoBehaviour
                     }
                     transform.Find("Price/Text").GetComponent<Text>().text = Util.Decimal2String((decimal)upgradePrice, true);
 
-                    moveSpeed = Mathf.Clamp(0.4f * level, 0.4f, MaxMoveSpeed);
                     transform.Find("ValueText").GetComponent<Text>().text = moveSpeed.ToString("F2");
                 });
             }
