@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -380,7 +381,7 @@ public class RewardChallengeTests
     {
         string zone = Environment.GetEnvironmentVariable("TZ");
         Environment.SetEnvironmentVariable("TZ", DateTime.UtcNow.Hour >= 12 ? "Etc/GMT-14" : "Etc/GMT+12");
-        TimeZoneInfo.ClearCachedData();
+        CultureInfo.CurrentCulture.ClearCachedData();
         try
         {
             using var farm = new Farm(strings: Ago(86400),
@@ -393,7 +394,7 @@ public class RewardChallengeTests
         finally
         {
             Environment.SetEnvironmentVariable("TZ", zone);
-            TimeZoneInfo.ClearCachedData();
+            CultureInfo.CurrentCulture.ClearCachedData();
         }
     }
 
