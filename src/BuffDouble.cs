@@ -132,7 +132,7 @@ public class BuffDouble : MonoBehaviour
 
     public void ShowWatchVideoForCoin(Transform t)
     {
-        SoundManager.Instance.PlaySound(17, null);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
 
         // The flag only takes effect once state becomes 1 (see the watcher in Start).
         flag = true;
@@ -143,7 +143,7 @@ public class BuffDouble : MonoBehaviour
 
     public void ShowWatchVideoForProfit(Transform t)
     {
-        SoundManager.Instance.PlaySound(17, null);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
 
         flag = true;
         Sequence seq = DOTween.Sequence();

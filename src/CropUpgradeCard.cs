@@ -84,7 +84,7 @@ public class CropUpgradeCard : MonoBehaviour
             clickTime = 0;
             s.AppendCallback(() =>
             {
-                SoundManager.Instance.PlaySound(17, null);
+                SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
                 GameManager.Instance.totalCoin -= upgradePrice;
                 level++;
                 // The price is recomputed from the new level before it is saved and shown, so the

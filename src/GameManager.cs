@@ -200,7 +200,7 @@ public class GameManager : MonoBehaviour
 			//一开局就解锁了作物的时候会放ta的音效
 			if (PlayerPrefs.GetInt("getnewcrop", 0) == 1) {
 				PlayerPrefs.SetInt("getnewcrop", 0);
-				SoundManager.Instance.PlaySound(SOUNDDATAENUM.解锁农作物,null);
+				SoundManager.Instance.PlaySound(SOUNDDATAENUM.解锁农作物);
 				SoundManager.Instance.PlayMusic(Random.Range(1, 5), true);
 			}
 			aiRoot.SetActive(true);
@@ -405,7 +405,7 @@ public class GameManager : MonoBehaviour
 		if (count >= 3) {
 			//播放2-3次
 			for (int i = 0; i < Random.Range(2, 4); i++) {
-				SoundManager.Instance.PlaySound(SOUNDDATAENUM.丢粮食, null);
+				SoundManager.Instance.PlaySound(SOUNDDATAENUM.丢粮食);
 				yield return new WaitForSeconds(0.15f);
 			}
 			count = 0;

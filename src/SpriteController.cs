@@ -341,7 +341,7 @@ public class SpriteController : MonoBehaviour{
 		flag = true;
 		transform.Find ("Image").gameObject.SetActive (false);
 		workbg.Find("UnlockBtn").DOScale (1.1f, 0.2f).SetEase(Ease.Linear).SetLoops (2, LoopType.Yoyo);
-		SoundManager.Instance.PlaySound(17);
+		SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
 		PlayerPrefs.SetString ("scene",spriteName);
 		ClosePanel (closeBtn);
 		// With ads removed, the helper is unlocked at once and starts in the working state.
@@ -387,7 +387,7 @@ public class SpriteController : MonoBehaviour{
 			// Starting work always resets the counter, so the hour of work is measured from zero.
 			PlayerPrefs.SetInt(spriteName + "state",1);
 			PlayerPrefs.SetInt(spriteName + "second",0);
-			SoundManager.Instance.PlaySound(17);
+			SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
 			btn.GetComponent<Button>().interactable=true;
 		});
 	}
@@ -434,7 +434,7 @@ public class SpriteController : MonoBehaviour{
     public void OpenPanel()
     {
         GetComponent<Button>().interactable = false;
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
         Sequence s = DOTween.Sequence();
         s.Append(transform.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo));
         s.AppendCallback(() =>
@@ -532,7 +532,7 @@ public class SpriteController : MonoBehaviour{
 	public void ClosePanel(Transform target)
 	{
 		target.GetComponent<Button>().interactable = false;
-		SoundManager.Instance.PlaySound(17);
+		SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
 		Sequence s = DOTween.Sequence();
 		s.Append(target.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo));
 		s.AppendCallback(() =>

@@ -116,7 +116,7 @@ public class UICanvas: MonoBehaviour
         }
 
 
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
 
         // The dialog must have a child named "BtnClose". Only that child gets the bounce.
         Transform closeBtn = parent.transform.Find("BtnClose");
@@ -280,7 +280,7 @@ public class UICanvas: MonoBehaviour
         // again at the end of the callback.
         nextCrop.GetComponent<Button>().interactable = false;
 
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
 
         Sequence sequence = DOTween.Sequence();
         sequence.Append(t.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo));
@@ -327,7 +327,7 @@ public class UICanvas: MonoBehaviour
 
     public void CloseUnlockCrops(Transform t)
     {
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
 
         Sequence sequence = DOTween.Sequence();
         sequence.Append(t.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo));
@@ -439,7 +439,7 @@ public class UICanvas: MonoBehaviour
     /// </summary>
     public void BuffDoubleCoinWatch()
     {
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
         
         // Ad-free path: the buff is granted immediately and the method returns, so no ad or
         // network check runs.
@@ -488,7 +488,7 @@ public class UICanvas: MonoBehaviour
     /// </summary>
     public void BuffDoubleProfitWatch()
     {
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
         
 
         if (PlayerPrefs.GetInt("removeads", 0) == 1)
@@ -633,7 +633,7 @@ public class UICanvas: MonoBehaviour
         t.GetComponent<Button>().interactable = false;
         
         
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
         PlayerPrefs.SetString("scene", "offlinescene");
 
         Sequence sequence = DOTween.Sequence();
@@ -683,7 +683,7 @@ public class UICanvas: MonoBehaviour
             {
             
                 CloseDialogPanel(offlineBg.gameObject);
-                SoundManager.Instance.PlaySound(11);
+                SoundManager.Instance.PlaySound((int)ESoundType.successcoins);
                 // Adds offlineTotalCoin to the total, then re-runs the progress check so the level
                 // and saved values update.
                 GameManager.Instance.totalCoin += GameManager.Instance.offlineTotalCoin;
@@ -696,7 +696,7 @@ public class UICanvas: MonoBehaviour
         else
         {
             CloseDialogPanel(offlineBg.gameObject);
-            SoundManager.Instance.PlaySound(11);
+            SoundManager.Instance.PlaySound((int)ESoundType.successcoins);
             GameManager.Instance.totalCoin += GameManager.Instance.offlineTotalCoin;
 
             print("看完视频获得双倍离线收益 ");
@@ -715,7 +715,7 @@ public class UICanvas: MonoBehaviour
         t.GetComponent<Button>().interactable = false;
         
 
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
 
         Sequence sequence = DOTween.Sequence();
         sequence.Append(t.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo));
@@ -761,7 +761,7 @@ public class UICanvas: MonoBehaviour
     public void WatchVideoGetFreeCoinSuccess()
     {
         CloseDialogPanel(coinFreeBg.gameObject);
-        SoundManager.Instance.PlaySound(11);
+        SoundManager.Instance.PlaySound((int)ESoundType.successcoins);
      
 
         Sequence sequence = DOTween.Sequence();
@@ -812,7 +812,7 @@ public class UICanvas: MonoBehaviour
     /// </summary>
     public void GotoTiaozhan()
     {
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
         Sequence sequence = DOTween.Sequence();
         // The bounce targets the challenge dialog's "BtnGo" when a challenge dialog is open,
         // otherwise the HUD challenge button.
@@ -982,7 +982,7 @@ public class UICanvas: MonoBehaviour
             sidePanel.transform.Find("SpritePanel/SpriteBg/BtnGo/Text").GetComponent<Text>().text ="OK";
         }
 
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
         Sequence sequence = DOTween.Sequence();
         sequence.Append(t.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo));
         sequence.AppendCallback(() =>
@@ -1066,7 +1066,7 @@ public class UICanvas: MonoBehaviour
     /// </summary>
     public void CloseSpriteInfo(Transform t)
     {
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
 
         Sequence sequence = DOTween.Sequence();
         sequence.Append(t.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo));
@@ -1245,7 +1245,7 @@ public class UICanvas: MonoBehaviour
 
     public void CloseSetting(GameObject closebtn)
     {
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
         Sequence sequence = DOTween.Sequence();
         sequence.Append(closebtn.transform.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo));
         sequence.AppendCallback(() =>
@@ -1282,7 +1282,7 @@ public class UICanvas: MonoBehaviour
 
     public void SoundClick()
     {
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
         
         // Toggles on the stored sound volume: 1 turns sound and music off, any other value
         // restores music to 0.5 and sound to 1.
@@ -1305,7 +1305,7 @@ public class UICanvas: MonoBehaviour
 
     public void VibateClick()
     {
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
         // An unset vibration key counts as on. Turning it on plays a single tap as confirmation.
         if (PlayerPrefs.GetInt("vibate", 1) == 1)
         {
@@ -1333,7 +1333,7 @@ public class UICanvas: MonoBehaviour
 
     public void GotoURL(Transform t)
     {
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
         Sequence sequence = DOTween.Sequence();
         sequence.Append(t.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo));
         sequence.AppendCallback(() =>
@@ -1346,7 +1346,7 @@ public class UICanvas: MonoBehaviour
 
     public void CloseNoConnect(Transform t)
     {
-        SoundManager.Instance.PlaySound(17);
+        SoundManager.Instance.PlaySound((int)SoundManager.Sound.button);
 
         Sequence sequence = DOTween.Sequence();
         sequence.Append(t.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo));
