@@ -454,25 +454,25 @@ public class TiaozhanCanvas : MonoBehaviour
             dstTime = nowTime.AddSeconds(30);
         }
 
-        bool tiaozhanSuccess = false;
+        bool tiaozhanRunning = false;
 
         if (PlayerPrefs.GetInt("isTiaozhan", 0) == 1)
         {
             // The promotion challenge runs while time remains and the target is not yet reached,
             // so hitting the target ends it early. The reward challenge only watches the clock and
             // keeps running for the full time even after the bar fills.
-            tiaozhanSuccess = (DateTime.Now <= dstTime) && (upgradeProgress.value < upgradeProgress.maxValue);
+            tiaozhanRunning = (DateTime.Now <= dstTime) && (upgradeProgress.value < upgradeProgress.maxValue);
         }
         else if (PlayerPrefs.GetInt("isNormalTiaozhan", 0) == 1)
         {
-            tiaozhanSuccess = DateTime.Now <= dstTime;
+            tiaozhanRunning = DateTime.Now <= dstTime;
         }
 
 
-        // If neither the isTiaozhan nor the isNormalTiaozhan flag is 1, tiaozhanSuccess stays
+        // If neither the isTiaozhan nor the isNormalTiaozhan flag is 1, tiaozhanRunning stays
         // false. The loop is then skipped and the coroutine ends at once, which fires the result
         // callback.
-        while (tiaozhanSuccess)
+        while (tiaozhanRunning)
         {
             //未到时间 && 未挑战成功
             if (PlayerPrefs.GetInt("isNormalTiaozhan", 0) == 1 && upgradeProgress.value >= upgradeProgress.maxValue)
@@ -487,11 +487,11 @@ public class TiaozhanCanvas : MonoBehaviour
 
             if (PlayerPrefs.GetInt("isTiaozhan", 0) == 1)
             {
-                tiaozhanSuccess = (DateTime.Now <= dstTime) && (upgradeProgress.value < upgradeProgress.maxValue);
+                tiaozhanRunning = (DateTime.Now <= dstTime) && (upgradeProgress.value < upgradeProgress.maxValue);
             }
             else if (PlayerPrefs.GetInt("isNormalTiaozhan", 0) == 1)
             {
-                tiaozhanSuccess = DateTime.Now <= dstTime;
+                tiaozhanRunning = DateTime.Now <= dstTime;
             }
 
             TimeSpan ts = dstTime - DateTime.Now;
