@@ -296,7 +296,7 @@ public class UICanvas: MonoBehaviour
 
             // Index of the next crop. With cropsType 0 this is 1, so the hint reads level (1 + 1)
             // * 50 = 100.
-            int crpoType = PlayerPrefs.GetInt("cropsType", 0) + 1;
+            int cropType = PlayerPrefs.GetInt("cropsType", 0) + 1;
 
 
             cropsBg.localScale = Vector3.zero;
@@ -305,7 +305,7 @@ public class UICanvas: MonoBehaviour
 
             // The Chinese tip text is set first. The English block below overwrites it when the
             // system language is not Chinese.
-            cropsBg.Find("TextTips").GetComponent<Text>().text = "突破" + (1 + crpoType) * jinjieScale + "级即可解锁";
+            cropsBg.Find("TextTips").GetComponent<Text>().text = "突破" + (1 + cropType) * jinjieScale + "级即可解锁";
             cropsBg.Find("Crops/Icon").GetComponent<Image>().sprite = nextCrop.Find("Icon").GetComponent<Image>().sprite;
             cropsBg.Find("Crops/TextCrops").GetComponent<Text>().text = nextCrop.Find("TitleText").GetComponent<Text>().text;
 
@@ -315,7 +315,7 @@ public class UICanvas: MonoBehaviour
                 cropsBg.Find("TextTips (1)").GetComponent<Text>().text = "Come On!";
                 cropsBg.Find("Crops/Text").GetComponent<Text>().text = "New Crop";
                 cropsBg.Find("Crops/TextOther").GetComponent<Text>().text = "Higher Price";
-                cropsBg.Find("TextTips").GetComponent<Text>().text = "Reach Level " + (1 + crpoType) * jinjieScale + " To Unlock";
+                cropsBg.Find("TextTips").GetComponent<Text>().text = "Reach Level " + (1 + cropType) * jinjieScale + " To Unlock";
                 cropsBg.Find("BtnGo/Text").GetComponent<Text>().text = "OK";
             }
 
@@ -804,7 +804,7 @@ public class UICanvas: MonoBehaviour
         // While "isNormalTiaozhan" or "isTiaozhan" is 1, InitText skips card setup and
         // UpgradeProgressChange does nothing.
         PlayerPrefs.SetInt("isNormalTiaozhan",1);
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene((int)ESceneType.MainScene);
     }
 
     /// <summary>
@@ -816,11 +816,11 @@ public class UICanvas: MonoBehaviour
         Sequence sequence = DOTween.Sequence();
         // The bounce targets the challenge dialog's "BtnGo" when a challenge dialog is open,
         // otherwise the HUD challenge button.
-        Transform closeBtn = tiaozhanBg.Find("BtnGo");
-        if (closeBtn && (tiaozhanBg.gameObject.activeSelf || normalTiaozhanBg.gameObject.activeSelf))
+        Transform goBtn = tiaozhanBg.Find("BtnGo");
+        if (goBtn && (tiaozhanBg.gameObject.activeSelf || normalTiaozhanBg.gameObject.activeSelf))
         {
-            sequence.Append(closeBtn.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo));
-            closeBtn.GetComponent<Button>().interactable = false;
+            sequence.Append(goBtn.DOScale(1.1f, 0.2f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo));
+            goBtn.GetComponent<Button>().interactable = false;
             
             
         }
@@ -831,7 +831,7 @@ public class UICanvas: MonoBehaviour
 
         sequence.AppendCallback(() =>
         {
-            closeBtn.GetComponent<Button>().interactable = true;
+            goBtn.GetComponent<Button>().interactable = true;
 
                 // The scene loads only at the gate level with a full bar. With cropsType 0 and
                 // jinjieScale 50 that is level 99. At any other level the tap only animates.
@@ -844,7 +844,7 @@ public class UICanvas: MonoBehaviour
                     string stampTime = DateTimeUtil.GetTimeStamp();
                     PlayerPrefs.SetString("offline", stampTime);
                     PlayerPrefs.SetInt("isTiaozhan", 1);
-                    SceneManager.LoadScene(1);
+                    SceneManager.LoadScene((int)ESceneType.MainScene);
                 }
             });
     }
