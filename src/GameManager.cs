@@ -495,8 +495,7 @@ public class GameManager : MonoBehaviour
 			_ => true)  
 			.Subscribe(_ => {
 			}).AddTo(this);
-		string str=DateTimeUtil.GetTimeStamp();
-		PlayerPrefs.SetString("offline",str);
+		PlayerPrefs.SetString("offline",DateTimeUtil.GetTimeStamp());
 	}
 
 	/// <summary>
@@ -505,8 +504,7 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	private void OnApplicationFocus(bool focus) {
 		if (!focus) {
-			string str=DateTimeUtil.GetTimeStamp();
-			PlayerPrefs.SetString("offline",str);
+			PlayerPrefs.SetString("offline",DateTimeUtil.GetTimeStamp());
 		}
 		else {
 			// The check waits for the refetched time, not the one from before the leave.

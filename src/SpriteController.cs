@@ -29,12 +29,12 @@ public class SpriteController : MonoBehaviour{
             // where an unlocked helper is treated as fully rested.
             var offlinetime= PlayerPrefs.GetString("offline", "");
             if (offlinetime != "") {
-				var time1 =DateTimeUtil.GetTime(offlinetime);
-				var time=GameManager.Instance.dj.Date();
-				TimeSpan dif = time- time1;
+				var offline =DateTimeUtil.GetTime(offlinetime);
+				var online=GameManager.Instance.dj.Date();
+				TimeSpan dif = online- offline;
 				// Only a positive gap counts. If the current date is not later than the saved one,
 				// the else branch below restarts the rest from zero.
-				if (DateTime.Compare(time, time1) > 0) {
+				if (DateTime.Compare(online, offline) > 0) {
 					// Ten minutes (600 s) offline while resting is enough for full recovery. The
 					// offline time is added to the stored counter so the rest timer carries on
 					// from the combined value.
@@ -46,8 +46,7 @@ public class SpriteController : MonoBehaviour{
 							workbg.Find ("TimePick/Text2").GetComponent<Text> ().text = "Have rested";
 						}
 						BtnState (3);
-						int lastsec3 = PlayerPrefs.GetInt (spriteName + "second", 0) + (int)dif.TotalSeconds;
-						PlayerPrefs.SetInt (spriteName + "second", lastsec3);
+						PlayerPrefs.SetInt (spriteName + "second", PlayerPrefs.GetInt (spriteName + "second", 0) + (int)dif.TotalSeconds);
 						spriteObj.SetActive (false);
 						flag = true;	
 					} else if (PlayerPrefs.GetInt (spriteName + "locked", 0) == 1 && PlayerPrefs.GetInt(spriteName + "state",0)==0) {
@@ -58,8 +57,7 @@ public class SpriteController : MonoBehaviour{
 							workbg.Find ("TimePick/Text2").GetComponent<Text> ().text = "Have rested";
 						}
 						BtnState (1);
-						int lastsec2 = PlayerPrefs.GetInt (spriteName + "second", 0) + (int)dif.TotalSeconds;
-						PlayerPrefs.SetInt (spriteName + "second", lastsec2);
+						PlayerPrefs.SetInt (spriteName + "second", PlayerPrefs.GetInt (spriteName + "second", 0) + (int)dif.TotalSeconds);
 						spriteObj.SetActive (false);
 						flag = true;
 					}
@@ -68,8 +66,7 @@ public class SpriteController : MonoBehaviour{
 					// tired state once it reaches 3600.
 					if (PlayerPrefs.GetInt (spriteName + "locked", 0) == 1 && PlayerPrefs.GetInt(spriteName + "state",0)==1) {
 						BtnState (2);
-						int lastsec4 = PlayerPrefs.GetInt (spriteName + "second", 0) + (int)dif.TotalSeconds;
-						PlayerPrefs.SetInt (spriteName + "second", lastsec4);
+						PlayerPrefs.SetInt (spriteName + "second", PlayerPrefs.GetInt (spriteName + "second", 0) + (int)dif.TotalSeconds);
 						flag = true;
 						return;
 					}
@@ -213,12 +210,12 @@ public class SpriteController : MonoBehaviour{
 			// appear elsewhere in that string.
 			str=str.Replace ("n","\n");
 			workbg.Find ("DesText").GetComponent<UnityEngine.UI.Text> ().text =str;
-			var lastsec2 = PlayerPrefs.GetInt (spriteName + "second", 0);
+			var lastsec = PlayerPrefs.GetInt (spriteName + "second", 0);
 			// Working scale is 3600 s. At 900 s the two ratios are 0.75 and 0.25.
-			var pl = 1 - (lastsec2*1.0f) / 3600f;
-			var xl = lastsec2*1.0f / 3600f;
-			this.xl = (int)(pl * 100);
-			this.pl = (int)(xl * 100);
+			var xl = 1 - (lastsec*1.0f) / 3600f;
+			var pl = lastsec*1.0f / 3600f;
+			this.xl = (int)(xl * 100);
+			this.pl = (int)(pl * 100);
 			workbg.Find ("StateText").GetComponent<UnityEngine.UI.Text> ().text = "疲劳度"+ this.pl+ "%，采集效率"+this.xl+"%";
 			workbg.Find ("StateText").GetComponent<UnityEngine.UI.Text> ().color = new Color32 (144, 125, 101, 255);
 			if (!Util.SystemLanguage()) {
