@@ -14,7 +14,7 @@ public class BuffDouble : MonoBehaviour
 
     public bool isPlay;
     public DateTime dstTime;
-    private Tween t;
+    private Tween glowTween;
 
     private void Start()
     {
@@ -64,8 +64,8 @@ public class BuffDouble : MonoBehaviour
         Observable.EveryUpdate().Where(l => flag && PlayerPrefs.GetInt(buffName + "state") == 1).Subscribe(l =>
         {
             flag = false;
-            t.Pause();
-            t.Kill();
+            glowTween.Pause();
+            glowTween.Kill();
             Color color = Color.white;
             color.a = 0;
             lightImage.color = color;
@@ -93,7 +93,7 @@ public class BuffDouble : MonoBehaviour
         {
             yield return new WaitForSecondsRealtime(30);
             // Twelve one-second yoyo loops last 12 seconds, matching the wait below.
-            t = lightImage.DOColor(new Color32(255, 255, 255, 255), 1f).SetEase(Ease.Linear).SetLoops(12, LoopType.Yoyo);
+            glowTween = lightImage.DOColor(new Color32(255, 255, 255, 255), 1f).SetEase(Ease.Linear).SetLoops(12, LoopType.Yoyo);
             yield return new WaitForSecondsRealtime(12);
             lightImage.DOColor(new Color32(255, 255, 255, 0), 1f);
             // Clearing isPlay lets the state-0 watcher restart the cycle.
@@ -113,7 +113,7 @@ public class BuffDouble : MonoBehaviour
             string dateStr = "";
             countTime = PlayerPrefs.GetInt(buffName + "second");
             countTime--;
-            dateStr = DateTimeUtil.ParseTimeSeconds((int) PlayerPrefs.GetInt(buffName + "second"));
+            dateStr = DateTimeUtil.ParseTimeSeconds(PlayerPrefs.GetInt(buffName + "second"));
 
             textTime.text = dateStr;
             // Resetting state to 0 lets the glow watcher invite the player again.

@@ -22,7 +22,7 @@ public class CropUpgradeCard : MonoBehaviour
     /// <summary>
     /// Hold time in seconds; while pressed inside the card, Upgrade repeats every 0.15 s.
     /// </summary>
-    private float _tt;
+    private float holdTime;
     private bool isIn, isDown;
 
     public void Init()
@@ -153,7 +153,7 @@ public class CropUpgradeCard : MonoBehaviour
         if (!GameManager.Instance.uiCanvas.GetComponent<UICanvas>().dialogPanel.gameObject.activeSelf && isIn)
         {
             // Reset the hold timer so the repeat in Update does not fire right after this tap.
-            _tt = 0;
+            holdTime = 0;
             Upgrade();
         }
         isDown = false;
@@ -168,14 +168,14 @@ public class CropUpgradeCard : MonoBehaviour
     {
         if (isIn && isDown)
         {
-            _tt += Time.deltaTime;
-            if (_tt > 0.15f)
+            holdTime += Time.deltaTime;
+            if (holdTime > 0.15f)
             {
                 // Repeats pause while a dialog is open; the timer keeps its value, so one fires as
                 // soon as the dialog closes.
                 if (!GameManager.Instance.uiCanvas.GetComponent<UICanvas>().dialogPanel.gameObject.activeSelf)
                 {
-                    _tt = 0;
+                    holdTime = 0;
                     Util.Taptic(1);
                     Upgrade();
                 }

@@ -21,7 +21,7 @@ public class PropUpgradeCrad : MonoBehaviour
     public GameObject buffSprite;
     public GameObject spriteIcon;
     /// <summary>
-    /// Lowest growth time allowed. Upgrades clamp g to exactly this value, which is what lets the
+    /// Lowest growth time allowed. Upgrades clamp growthCycle to exactly this value, which is what lets the
     /// exact equality test in InitGrowthCycle fire.
     /// </summary>
     float minGrow = 0.8f;
@@ -39,7 +39,7 @@ public class PropUpgradeCrad : MonoBehaviour
     /// Current growth time, read from PlayerPrefs "growthCycle", falling back to the first crop's
     /// own growthCycle.
     /// </summary>
-    float g;
+    float growthCycle;
     public bool isLock;
     /// <summary>
     /// Counts failed upgrade presses. It resets to 0 after a successful upgrade and after the
@@ -49,7 +49,7 @@ public class PropUpgradeCrad : MonoBehaviour
     /// <summary>
     /// Time held down since the last auto-repeat, in seconds.
     /// </summary>
-    float _tt;
+    float holdTime;
     bool isIn;
     bool isDown;
     /// <summary>
@@ -73,11 +73,11 @@ public class PropUpgradeCrad : MonoBehaviour
         transform.Find("Price/Text").GetComponent<Text>().text = Util.Decimal2String((decimal)upgradePrice, true);
         // Growth time falls back to the crop under the first ground's first child, so groundList
         // must be non-empty and hold a Crops there.
-        g = PlayerPrefs.GetFloat("growthCycle", GameManager.Instance.groundList[0].transform.GetChild(0).GetChild(0).GetComponent<Crops>().growthCycle);
-        transform.Find("ValueText").GetComponent<Text>().text = g.ToString("F2");
+        growthCycle = PlayerPrefs.GetFloat("growthCycle", GameManager.Instance.groundList[0].transform.GetChild(0).GetChild(0).GetComponent<Crops>().growthCycle);
+        transform.Find("ValueText").GetComponent<Text>().text = growthCycle.ToString("F2");
         // First completes after one match, so the max-level lock is applied once. Nothing
-        // re-enables the button, because Upgrade never raises g.
-        Observable.First(Observable.EveryUpdate(), _ => g == minGrow).Subscribe(_ =>
+        // re-enables the button, because Upgrade never raises growthCycle.
+        Observable.First(Observable.EveryUpdate(), _ => growthCycle == minGrow).Subscribe(_ =>
         {
                 GetComponent<Button>().interactable = false;
                 transform.Find("Price").GetComponent<Image>().sprite = unableBtnImage;
@@ -90,7 +90,7 @@ public class PropUpgradeCrad : MonoBehaviour
 
         // Runs every frame while affordable. The PlayerPrefs flag keyed by this object's name
         // makes the pulsing "Upgrade" tip appear only once ever per card name.
-        Observable.Where(Observable.EveryUpdate(), _ => upgradePrice <= GameManager.Instance.totalCoin&& g > minGrow).Subscribe(_ =>
+        Observable.Where(Observable.EveryUpdate(), _ => upgradePrice <= GameManager.Instance.totalCoin&& growthCycle > minGrow).Subscribe(_ =>
         {
                 GetComponent<Button>().interactable = true;
                 transform.Find("Price").GetComponent<Image>().sprite = BtnImage;
@@ -127,7 +127,7 @@ public class PropUpgradeCrad : MonoBehaviour
         Sequence s = DOTween.Sequence();
         // Both checks use values from before the callback runs. Repeated presses within one frame
         // can each pass before any coins are taken.
-        if (upgradePrice <= GameManager.Instance.totalCoin && g > minGrow)
+        if (upgradePrice <= GameManager.Instance.totalCoin && growthCycle > minGrow)
         {
             clickTime = 0;
             // The work runs as a DOTween sequence callback, so it executes when the sequence plays
@@ -152,16 +152,16 @@ public class PropUpgradeCrad : MonoBehaviour
 
                 }
                 //修改成长周期
-                g = PlayerPrefs.GetFloat("growthCycle", GameManager.Instance.groundList[0].transform.GetChild(0).GetChild(0).GetComponent<Crops>().growthCycle);
+                growthCycle = PlayerPrefs.GetFloat("growthCycle", GameManager.Instance.groundList[0].transform.GetChild(0).GetChild(0).GetComponent<Crops>().growthCycle);
                 // The step shrinks with cropsType and is held between 0.04 and 0.1. Type 0 gives
                 // 0.1, type 1 gives 0.05, and type 2 gives 0.033, raised to 0.04. From 0.85 with
                 // type 0, 0.75 is clamped up to 0.8.
-                g -= Mathf.Clamp((0.1f / (PlayerPrefs.GetInt("cropsType", 0) + 1)), 0.04f, 0.1f);
-                // Clamping lands g exactly on minGrow, so the equality check in InitGrowthCycle
+                growthCycle -= Mathf.Clamp((0.1f / (PlayerPrefs.GetInt("cropsType", 0) + 1)), 0.04f, 0.1f);
+                // Clamping lands growthCycle exactly on minGrow, so the equality check in InitGrowthCycle
                 // can match.
-                g = Mathf.Clamp(g, minGrow, 6f);
-                PlayerPrefs.SetFloat("growthCycle", g);
-                transform.Find("ValueText").GetComponent<Text>().text = g.ToString("F2");
+                growthCycle = Mathf.Clamp(growthCycle, minGrow, 6f);
+                PlayerPrefs.SetFloat("growthCycle", growthCycle);
+                transform.Find("ValueText").GetComponent<Text>().text = growthCycle.ToString("F2");
                 //刷新地皮上现有作物成长周期
                 for (int i = 0; i < GameManager.Instance.groundList.Length; i++)
                 {
@@ -247,7 +247,7 @@ public class PropUpgradeCrad : MonoBehaviour
             }
             else
             {
-                transform.Find("TitleText").GetComponent<Text>().color = new Color32((byte)144, (byte)125, (byte)101, 255);
+                transform.Find("TitleText").GetComponent<Text>().color = new Color32(144, 125, 101, 255);
                 transform.GetComponent<Image>().sprite = bg;
                 if (transform.Find("WatchVideo"))
                 {
@@ -492,7 +492,7 @@ public class PropUpgradeCrad : MonoBehaviour
         SoundManager.Instance.PlaySound((int)Sound.UnlockSpriteSuccess);
         isLock = false;
         buffSprite.SetActive(true);
-        transform.Find("TitleText").GetComponent<Text>().color = new Color32((byte)144, (byte)125, (byte)101, 255);
+        transform.Find("TitleText").GetComponent<Text>().color = new Color32(144, 125, 101, 255);
         transform.GetComponent<Image>().sprite = bg;
         if (transform.Find("WatchVideo"))
         {
@@ -540,7 +540,7 @@ public class PropUpgradeCrad : MonoBehaviour
 
         }
         // Resetting here stops a held-press timer from carrying over into the next press.
-        _tt = 0f;
+        holdTime = 0f;
         isDown = false;
     }
     private void OnMouseExit()
@@ -555,10 +555,10 @@ public class PropUpgradeCrad : MonoBehaviour
     {
         if (isIn && isDown)
         {
-            _tt += Time.deltaTime;
-            if (_tt > 0.15f)
+            holdTime += Time.deltaTime;
+            if (holdTime > 0.15f)
             {
-                _tt=0f;
+                holdTime=0f;
                 if (!GameManager.Instance.uiCanvas.GetComponent<UICanvas>().dialogPanel.gameObject.activeSelf )
                 {
                     Util.Taptic(1);

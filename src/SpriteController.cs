@@ -126,7 +126,7 @@ public class SpriteController : MonoBehaviour{
         {
 			flag = false;
 			//第一次采集 开启暂停灯光
-			t.Pause().Kill(false);
+			glowTween.Pause().Kill(false);
 			lightImage.color=new Color32(255,255,255,0);
 			StopCoroutine ("IPlayLight");
 			StopCoroutine ("RestCountDown");
@@ -164,7 +164,7 @@ public class SpriteController : MonoBehaviour{
 		while (true) {
 			//每30秒亮一次灯光
 			yield return new WaitForSecondsRealtime (30f);
-			t = lightImage.DOColor(new Color32 (255, 255, 255, 255), 1f).SetEase(Ease.Linear).SetLoops(12, LoopType.Yoyo);
+			glowTween = lightImage.DOColor(new Color32 (255, 255, 255, 255), 1f).SetEase(Ease.Linear).SetLoops(12, LoopType.Yoyo);
 			//灯光亮12秒
 			yield return new WaitForSecondsRealtime (12);
 			//指定颜色
@@ -566,5 +566,5 @@ public class SpriteController : MonoBehaviour{
 	public int xl;
 	private bool _bHx = false;
 	private bool _bIsPlaying = false;
-	private Tween t;
+	private Tween glowTween;
 }
