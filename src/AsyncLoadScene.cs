@@ -6,7 +6,7 @@ public class AsyncLoadScene : MonoBehaviour
 {
     private AsyncOperation async;
     public bool canGoto = true;
-    public int sceneIndex = 1;
+    public int sceneIndex = (int)ESceneType.MainScene;
     public uint _nowprocess;
     public Text progressText;
     public Slider progressSilder;
@@ -25,7 +25,7 @@ public class AsyncLoadScene : MonoBehaviour
             return;
         // Unity's progress stops at 0.9 while activation is held back, so anything at or above 0.9
         // counts as 100.
-        uint toProcess = (uint)(async.progress < 0.9f ? (uint)(async.progress * 100) : 100);
+        uint toProcess = async.progress < 0.9f ? (uint)(async.progress * 100) : 100;
         if (_nowprocess < toProcess)
         {
             // Moves one percent per frame so the bar climbs smoothly instead of jumping.

@@ -47,16 +47,16 @@ public class DataManager : MonoBehaviour {
             json["cropsList"] = new JsonData();
 
             foreach (GameObject obj in GameManager.Instance.groundList) {
-                JsonData json1 = new JsonData();
-                json1["id"] = "fadfadsfadsfasdf";
-                json1["state"] = 0;
-                json1["cropsName"] = "";
-                json1["level"] = 0;
-                json1["growthCycle"] = 0;
-                json1["outputValue"] = 0;
-                json1["autoHarvestTimes"] = 0;
-                json1["upgradeNeedCoin"] = 0;
-                json["cropsList"].Add(json1);
+                JsonData cropJson = new JsonData();
+                cropJson["id"] = "fadfadsfadsfasdf";
+                cropJson["state"] = 0;
+                cropJson["cropsName"] = "";
+                cropJson["level"] = 0;
+                cropJson["growthCycle"] = 0;
+                cropJson["outputValue"] = 0;
+                cropJson["autoHarvestTimes"] = 0;
+                cropJson["upgradeNeedCoin"] = 0;
+                json["cropsList"].Add(cropJson);
             }
             string str = json.ToJson();
             using (StreamWriter sw = new StreamWriter(Application.dataPath + "/Data/gamedata.json")) {
@@ -78,16 +78,16 @@ public class DataManager : MonoBehaviour {
         foreach (GameObject obj in GameManager.Instance.groundList) {
             CropsParent parent = obj.transform.GetChild(0).GetComponent<CropsParent>();
             Crops crops = parent.transform.GetChild(0).GetComponent<Crops>();
-            JsonData json1 = new JsonData();
-            json1["id"] = obj.name;
-            json1["state"] = (int) crops.state;
-            json1["cropsName"] = parent.cropsName;
-            json1["level"] = parent.level;
-            json1["growthCycle"] = (double) crops.growthCycle;
-            json1["outputValue"] = (double) crops.outputValue;
-            json1["autoHarvestTimes"] = (double) crops.autoHarvestTimes;
-            json1["upgradeNeedCoin"] = (double) Util.CropsNextLevelNeedCoin(parent.level);
-            json["cropsList"].Add(json1);
+            JsonData cropJson = new JsonData();
+            cropJson["id"] = obj.name;
+            cropJson["state"] = (int) crops.state;
+            cropJson["cropsName"] = parent.cropsName;
+            cropJson["level"] = parent.level;
+            cropJson["growthCycle"] = (double) crops.growthCycle;
+            cropJson["outputValue"] = (double) crops.outputValue;
+            cropJson["autoHarvestTimes"] = (double) crops.autoHarvestTimes;
+            cropJson["upgradeNeedCoin"] = (double) Util.CropsNextLevelNeedCoin(parent.level);
+            json["cropsList"].Add(cropJson);
         }
         string str = json.ToJson();
         using (StreamWriter sw = new StreamWriter(Application.dataPath + "/Data/gamedata.json")) {

@@ -197,21 +197,21 @@ public class GDTReward : MonoBehaviour
                     break;
                 case "buffdoubleshouyiscene":
                     PlayerPrefs.SetInt("profitstate", 1);
-                    int second = PlayerPrefs.GetInt("profitsecond", 0);
+                    int profitSecond = PlayerPrefs.GetInt("profitsecond", 0);
                     // Each watch adds 600 seconds to the remaining buff time, so watches stack.
                     // For example, 300 left becomes 900.
-                    second = second + 600;
-                    PlayerPrefs.SetInt("profitsecond", second);
+                    profitSecond = profitSecond + 600;
+                    PlayerPrefs.SetInt("profitsecond", profitSecond);
                     SoundManager.Instance.PlaySound((int)SoundManager.Sound.buff);
                     GameManager.Instance.uiCanvas.GetComponent<UICanvas>().CloseDialogPanel(GameManager.Instance.uiCanvas.GetComponent<UICanvas>().buffDoubleProfitBg.gameObject);
                     GameObject.Find("UmengManager").GetComponent<TiantiScript>().BuffDoubleProfitSuccss();
                     break;
                 case "buffdoublecoinscene":
                     PlayerPrefs.SetInt("coinstate", 1);
-                    int second1 = PlayerPrefs.GetInt("coinsecond", 0);
+                    int coinSecond = PlayerPrefs.GetInt("coinsecond", 0);
                     // Stacks the same way as the profit buff: 600 seconds more per watch.
-                    second1 = second1 + 600;
-                    PlayerPrefs.SetInt("coinsecond", second1);
+                    coinSecond = coinSecond + 600;
+                    PlayerPrefs.SetInt("coinsecond", coinSecond);
                     SoundManager.Instance.PlaySound((int)SoundManager.Sound.buff);
                     GameManager.Instance.uiCanvas.GetComponent<UICanvas>().CloseDialogPanel(GameManager.Instance.uiCanvas.GetComponent<UICanvas>().buffDoubleCoinBg.gameObject);
                     GameObject.Find("UmengManager").GetComponent<TiantiScript>().BuffDoubleCoinSuccss();

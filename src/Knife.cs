@@ -21,7 +21,7 @@ public class Knife : MonoBehaviour
 	private void OnTriggerEnter2D(Collider2D collision)
 	{
 		// Only finished crops are harvested; other states are ignored.
-		if ((bool)collision.GetComponent<Crops>() && collision.GetComponent<Crops>().state == State.Finish)
+		if (collision.GetComponent<Crops>() && collision.GetComponent<Crops>().state == State.Finish)
 		{
 			collision.GetComponent<Crops>().state = State.Start;
 			collision.GetComponent<Crops>().PlayHarvestEffect();
